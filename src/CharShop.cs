@@ -118,8 +118,8 @@ public class CharShop : MonoBehaviour {
     {
         if (CoinsController.money >= cost[i])
         {
-            // The new balance is not written to PlayerPrefs here, unlike the fireball upgrades.
             CoinsController.money -= cost[i];
+            CoinsController.UpdateMoney();
             Image[] iei;
 
             iei = models[BirdMove.model].GetComponentsInChildren<Image>();
