@@ -90,7 +90,7 @@ public class Host
 		string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
 		foreach (Text t in Object.FindObjectsOfType(typeof(Text), false).Cast<Text>().Where(t => t.enabled))
 		{
-			o.Append(t.name).Append(": ").AppendLine(t.text.Replace("\n", " "));
+			o.Append(t.transform.parent == null ? "" : t.transform.parent.name + "/").Append(t.name).Append(": ").AppendLine(t.text.Replace("\n", " "));
 		}
 		foreach (CanvasGroup c in Object.FindObjectsOfType(typeof(CanvasGroup), false))
 		{
@@ -103,9 +103,11 @@ public class Host
 		if (bird != null)
 		{
 			Vector2 v = bird.GetComponent<Rigidbody2D>().velocity;
-			o.AppendLine("Player: at (" + F(bird.transform.position.x) + ", " + F(bird.transform.position.y) + ") velocity (" + F(v.x) + ", " + F(v.y) + ")");
+			o.AppendLine("Player: " + string.Join(" ", bird.GetComponentsInChildren<SpriteRenderer>().Where(s => s.enabled).Select(s => s.name)) + " at (" + F(bird.transform.position.x) + ", " + F(bird.transform.position.y) + ") velocity (" + F(v.x) + ", " + F(v.y) + ")");
 		}
-		o.AppendLine("panels: " + string.Join(" ", Scene.Panels.Where(p => Find(p).activeInHierarchy)));
+		// The tab drawn last is the one in front.
+		o.AppendLine("panels: " + string.Join(" ", Scene.Panels.Select(Find).Where(p => p.activeInHierarchy)
+			.Select(p => p.name == "globalscores" ? p.name + "(" + p.transform.Cast<Transform>().Last().name + " in front)" : p.name)));
 		return o.ToString();
 	}
 }
