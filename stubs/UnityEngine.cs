@@ -661,7 +661,7 @@ namespace UnityEngine
 		internal static void SendTo(GameObject go, string message, object arg)
 		{
 			if (!go.activeInHierarchy) return;
-			foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
+			foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().Where(b => b.enabled).ToList())
 			{
 				Call(b, message, arg);
 			}

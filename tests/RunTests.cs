@@ -212,12 +212,14 @@ public class RunTests
 	{
 		if (Sandbox.Run(this)) return;
 		var game = new Game();
-		game.Do("press BirdMove.clickstart", "frames 2");
+		game.Do("press BirdMove.clickstart", "frames 2", "tap right", "frames 2");
 		BirdMove.numofpipes = 4;
 		EnemyScript.make = true;
 		game.Do("frames 1");
 		var enemy = GameObject.FindGameObjectWithTag("Enemy");
 		Assert.Equal("Enemy Bird(Clone)", enemy.name);
+		game.Do("frames 2");
+		Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x < 0, "flies left");
 		enemy.transform.position = Game.Bird.transform.position + Vector3.right * 0.6f;
 		game.Do("tap left", "frames 10");
 		Assert.True(enemy.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("FlappyBirdDeath"));
@@ -228,12 +230,13 @@ public class RunTests
 		Object.Destroy(enemy);
 		game.Do("frames 1");
 		Game.Bird.GetComponent<Rigidbody2D>().gravityScale = 0;
-		Game.Bird.transform.position = new Vector3(Game.Bird.transform.position.x, 1.2f, 0);
+		Game.Bird.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 		enemy = Put("Enemy Bird", Game.Bird.transform.position + Vector3.right * 0.6f);
 		enemy.name = "Crow";
 		AmmoScript.currenergy = 100;
 		game.Do("tap left", "frames 10");
 		Assert.Equal(1, BirdMove.foekill);
+		enemy.transform.position = Game.Bird.transform.position + Vector3.right * 0.6f;
 		game.Do("tap left", "frames 10");
 		Assert.Equal(2, BirdMove.foekill);
 	}
