@@ -172,8 +172,8 @@ namespace Firebase.Database
 				.OrderBy(e => orderBy == null ? null : Wire.Child(e.Value, orderBy), Comparer<object>.Create(CompareValues))
 				.ThenBy(e => e.Key, Comparer<string>.Create(CompareKeys)).ToList();
 			if (limit >= 0) children = children.Skip(Math.Max(0, children.Count - limit)).ToList();
-			var snapshot = children.Select(e => new DataSnapshot(e.Key, e.Value)).ToList();
-			return new DataSnapshot(path.Split('/').Last(), Wire.Normalize(children.ToDictionary(e => e.Key, e => e.Value)), snapshot);
+			var snapshot = children.Select(e => new DataSnapshot(e.Value)).ToList();
+			return new DataSnapshot(Wire.Normalize(children.ToDictionary(e => e.Key, e => e.Value)), snapshot);
 		});
 
 		static int Rank(object v) => v == null ? 0 : v is bool ? 1 : v is long || v is double ? 2 : v is string ? 3 : 4;
@@ -203,7 +203,7 @@ namespace Firebase.Database
 		{
 			var data = new MutableData { Value = Wire.Normalize(db.Get(path)) };
 			if (transaction(data).committed) db.Set(path, data.Value);
-			return new DataSnapshot(path.Split('/').Last(), Wire.Normalize(db.Get(path)));
+			return new DataSnapshot(Wire.Normalize(db.Get(path)));
 		});
 	}
 
@@ -211,14 +211,12 @@ namespace Firebase.Database
 	{
 		readonly List<DataSnapshot> children;
 
-		internal DataSnapshot(string key, object value, List<DataSnapshot> ordered = null)
+		internal DataSnapshot(object value, List<DataSnapshot> ordered = null)
 		{
-			Key = key;
 			Value = value;
-			children = ordered ?? Wire.Entries(value).Select(e => new DataSnapshot(e.Key, e.Value)).ToList();
+			children = ordered ?? Wire.Entries(value).Select(e => new DataSnapshot(e.Value)).ToList();
 		}
 
-		public string Key { get; }
 		public object Value { get; }
 		public IEnumerable<DataSnapshot> Children => children;
 	}

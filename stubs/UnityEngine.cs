@@ -135,7 +135,7 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { WindowsEditor, WindowsPlayer, Android }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 	public enum KeyCode { Space }
 	public enum TouchPhase { Began }
 	public enum TextAnchor { UpperLeft, MiddleCenter }
@@ -256,7 +256,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
 		/// <summary>This object and its descendants, depth first, skipping inactive objects.</summary>

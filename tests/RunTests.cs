@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,8 +13,6 @@ public class RunTests
 			: Object.FindObjectsOfType(typeof(BGLooperScript), true).Cast<BGLooperScript>().First().powerupprefab.First(r => r.name == prefab);
 		return Object.Instantiate(template, at, Quaternion.identity);
 	}
-
-	static string Text(string name) => Host.Find(name).GetComponent<Text>().text;
 
 	[Fact]
 	public void MenuShowsBestScoreAndBobsTheBird()
