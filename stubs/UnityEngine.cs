@@ -508,9 +508,11 @@ namespace UnityEngine
 		internal static readonly List<Rect> boxes = new List<Rect>();
 		static readonly Stack<(Vector2 origin, Rect clip)> groups = new Stack<(Vector2, Rect)>();
 
+		static (Vector2 origin, Rect clip) Group => groups.Count > 0 ? groups.Peek() : (Vector2.zero, new Rect(-1e9f, -1e9f, 2e9f, 2e9f));
+
 		public static void BeginGroup(Rect position)
 		{
-			var (origin, clip) = groups.Count > 0 ? groups.Peek() : (Vector2.zero, new Rect(-1e9f, -1e9f, 2e9f, 2e9f));
+			var (origin, clip) = Group;
 			groups.Push((origin + new Vector2(position.x, position.y), Clip(origin, position, clip)));
 		}
 
@@ -518,7 +520,7 @@ namespace UnityEngine
 
 		public static void Box(Rect position, Texture image)
 		{
-			var (origin, clip) = groups.Count > 0 ? groups.Peek() : (Vector2.zero, new Rect(-1e9f, -1e9f, 2e9f, 2e9f));
+			var (origin, clip) = Group;
 			boxes.Add(Clip(origin, position, clip));
 		}
 
