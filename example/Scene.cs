@@ -95,7 +95,7 @@ public static class Scene
 		looper.powerupprefab = runes;
 		Solid(Make("Streak Ender", "Streak Ender", cam, -1.3f, 1.2f), 0.2f, 10f, true);
 		Make("EnemySpawner", "Untagged", cam, 3.6f, 1.2f).AddComponent<EnemyScript>().EnemyBirdPrefab = enemy;
-		Solid(Make("ShopLooper", "Untagged", cam, -3.3f, 1.2f), 0.2f, 10f, true).AddComponent<ShopLooper>();
+		Solid(Make("ShopLooper", "Untagged", cam, -4.4f, 1.2f), 0.2f, 10f, true).AddComponent<ShopLooper>();
 		Solid(Make("ForwardLoop", "Untagged", cam, 10f, 1.2f), 0.2f, 10f, true).AddComponent<ForwardLoopScript>();
 
 		// Always active: controllers and the menu's texts and buttons.

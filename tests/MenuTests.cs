@@ -173,6 +173,8 @@ public class MenuTests
 		Assert.Empty(GameObject.FindGameObjectsWithTag("Pipe Holder"));
 		Assert.Equal(cam.x, Host.Find("Main Camera").transform.position.x);
 		Assert.Contains(GameObject.FindGameObjectsWithTag("Ground"), g => g.transform.position.x > ground);
+		game.Do("frames 1300");
+		Assert.All(GameObject.FindGameObjectsWithTag("Ground").Concat(GameObject.FindGameObjectsWithTag("Sky")), g => Assert.InRange(g.transform.position.x, -6f, 9f));
 		game.Do("press CharShop.SetCharacter 1");
 		Assert.Contains("shopmodel0/label0: OWNED", game.Do("show"));
 		Assert.Contains("images: charshop/exit shopmodel0/SetButton\n", game.Do("show").Replace("\r", ""));
