@@ -171,21 +171,22 @@ public class Database : MonoBehaviour {
         {
             if (task.IsFaulted)
             {
-                
+                Debug.Log(task.Exception.ToString());
             }
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
                 // A new list is built and only then assigned, so readers never see a half-filled
                 // leaderboard through this field.
-                leaderboard = new List<Dictionary<string, object>>();
+                var list = new List<Dictionary<string, object>>();
                 foreach (DataSnapshot data in snapshot.Children)
                 {
                     var dictUser = data.Value as Dictionary<string, object>;
-                    leaderboard.Add(dictUser);
+                    list.Add(dictUser);
                     
                 }
-                leaderboard.Reverse();
+                list.Reverse();
+                leaderboard = list;
             }
         });
         dbReference.RunTransaction(test);

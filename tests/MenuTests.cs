@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Firebase.Database;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +17,13 @@ public class MenuTests
 
 	static string Games(int count) => "{\"Games\":[" + string.Join(",", Enumerable.Range(0, count)
 		.Select(i => "{\"type\":\"score\",\"score\":" + (i * 37 % 101) + ",\"playername\":\"p" + i + "\",\"gameid\":" + i + "}")) + ",{\"type\":\"gameid\",\"gameid\":" + (count - 1) + "}]}";
+
+	/// <summary>Holds the first callback posted to it, to be run when the test says.</summary>
+	sealed class Held : SynchronizationContext
+	{
+		public Action run;
+		public override void Post(SendOrPostCallback d, object state) => run ??= () => d(state);
+	}
 
 	static List<object> Users()
 	{
@@ -54,6 +63,29 @@ public class MenuTests
 		Assert.StartsWith("50.", Text("global5"));
 		game.Do("press GlobalHighscores.Left");
 		Assert.StartsWith("41.", Text("global1"));
+		// The answer is handled off the main thread: the screen never sees the list before it is whole.
+		for (int i = 0; i < 20; i++)
+		{
+			Database.leaderboard = null;
+			var held = new Held();
+			SynchronizationContext.SetSynchronizationContext(held);
+			Host.Find("Database").GetComponent<Database>().TestScore();
+			held.run();
+			while (Volatile.Read(ref Database.leaderboard) == null) { }
+			Assert.Equal((50, 100L), (Database.leaderboard.Count, (long)Database.leaderboard[0]["score"]));
+		}
+	}
+
+	[Fact]
+	public void AShortLeaderboardLeavesTheRowsPastItsEndBlank()
+	{
+		if (Sandbox.Run(this)) return;
+		var game = new Game(database: Games(8));
+		game.Do("press GlobalHighscores.OpenHighScore", "frames 2");
+		game.Until(() => Database.leaderboard != null);
+		game.Do("press GlobalHighscores.tab", "press GlobalHighscores.Left", "press GlobalHighscores.Right");
+		Assert.Equal(new[] { "6.    p6       20", "7.    p3       10", "8.    p0       0", "", "" }, Enumerable.Range(1, 5).Select(i => Text("global" + i)));
+		Assert.DoesNotContain("Exception", game.Log);
 	}
 
 	[Fact]
