@@ -98,7 +98,8 @@ public class Name : MonoBehaviour {
         {
             foreach (var child in leaders)
             {
-                if ((string)(((Dictionary<string, object>)child)["type"]) == "userid")
+                // Skips null gaps and entries without a type, as the check does.
+                if (child is Dictionary<string, object> && ((Dictionary<string, object>)child).ContainsKey("type") && (string)(((Dictionary<string, object>)child)["type"]) == "userid")
                 {
                     // Counter 41 gives the new user ID 42, and the rewritten counter then holds
                     // 42.
@@ -139,8 +140,8 @@ public class Name : MonoBehaviour {
     }
 
     /// <summary>
-    /// Read-only scan. It writes the same list back and sets transactdone so the waiting coroutine
-    /// can resume.
+    /// Read-only scan. It writes the same list back; TransactCheck sets transactdone when the
+    /// transaction completes, so the waiting coroutine resumes on the last pass's result.
     /// </summary>
     TransactionResult CheckUserTransaction(MutableData mutableData)
     {
@@ -148,21 +149,17 @@ public class Name : MonoBehaviour {
 
         go = true;
 
-        // A null value means the node is empty or nothing was received. go=false then blocks
-        // naming.
+        // A null value means the node is empty, or this pass has nothing cached and the check runs
+        // again on the stored list: no name is taken in it.
         if (leaders == null)
         {
-            go = false;
+            leaders = new List<object>();
 
             print("walang laman gago o walang net");
-            exists = -1;
-            transactdone = true;
-            return TransactionResult.Abort();
-       
         }
 
         transactdone = false;
-        exists = -1;
+        exists = 0;
 
         foreach (var child in leaders)
         {
@@ -179,8 +176,6 @@ public class Name : MonoBehaviour {
                 break;
             }
 
-            // If no element is a dictionary, exists stays -1 and the name is neither accepted nor
-            // reported.
             yes = true;
             exists = 0;
             print("wala tol");
@@ -188,12 +183,6 @@ public class Name : MonoBehaviour {
         }
 
         print("exists after loop: " + exists);
-
-        transactdone = true;
-
-       
-
-        transactdone = true;
 
         print("name entered: " + tempname);
         print("Exists VALUE: " + exists);
@@ -206,16 +195,21 @@ public class Name : MonoBehaviour {
     {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.GetReference("Users");
 
+        transactdone = false;
+
         //ADD USER
         reference.RunTransaction(AddUserTransaction)
         .ContinueWith(task =>
         {
             if (task.Exception != null)
             {
+                Debug.Log(task.Exception.ToString());
+                go = false;
             }
             else if (task.IsCompleted)
             {
             }
+            transactdone = true;
         });
 
 
@@ -228,6 +222,10 @@ public class Name : MonoBehaviour {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.GetReference("Users");
         Debug.Log("Running Transaction...");
 
+        // Cleared before the transaction starts, as its completion may come at once off the main
+        // thread.
+        transactdone = false;
+
         //CHECK USER
         reference.RunTransaction(CheckUserTransaction)
         .ContinueWith(task => {
@@ -235,22 +233,22 @@ public class Name : MonoBehaviour {
             {
 
                 Debug.Log("Eto tol, error: " + task.Exception.ToString());
+                go = false;
             }
             else if (task.IsCompleted)
             {
                 Debug.Log("Transaction complete.");
                 
             }
+            transactdone = true;
         }); 
-        
-        transactdone = false;
         
         print("transact exists: " + exists);
 
+        // The check's result is read by the waiting coroutine, so exists is left as it is here.
         if (exists == 1)
         {
             print("returned false");
-            exists = 0;
             return false;
         }
 
@@ -279,13 +277,20 @@ public class Name : MonoBehaviour {
 
         
 
-        // Accepts 4 to 10 characters, and only when the check found no match and saw a non-empty
-        // list.
+        // Accepts 4 to 10 characters, and only when the check completed and found no match.
         if (nametext.Length < 11 && nametext.Length > 3 && Name.exists == 0 && Name.go == true)
         {
             BirdMove.name = nametext;
-            hiname.GetComponent<Text>().text = "Hi, " + nametext + "!";
             TransactAdd();
+            // Waits for the add, so a name that was not stored is not taken.
+            yield return new WaitUntil(() => transactdone == true);
+            if (!go)
+            {
+                BirdMove.name = string.Empty;
+                Error("Name could not be added");
+                yield break;
+            }
+            hiname.GetComponent<Text>().text = "Hi, " + nametext + "!";
             namepanel.SetActive(false);
             BirdMove.naming = false;
             adduser.SetActive(false);

@@ -608,7 +608,8 @@ namespace UnityEngine
 			Send("Update");
 			foreach (var (owner, routine) in coroutines.ToList())
 			{
-				bool waiting = routine.Current is WaitUntil w && !w.predicate();
+				// A frame lasts real time in Unity, in which other threads run: a WaitUntil gets up to a frame's worth.
+				bool waiting = routine.Current is WaitUntil w && !SpinWait.SpinUntil(w.predicate, (int)(Step * 1000));
 				if (owner.gameObject.destroyed || !owner.gameObject.activeInHierarchy || !waiting && !Guard(() => routine.MoveNext()))
 				{
 					coroutines.Remove((owner, routine));

@@ -135,14 +135,15 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AnEmptyUsersListRefusesEveryName()
+	public void TheFirstNameInAnEmptyUsersListGetsIdZero()
 	{
 		if (Sandbox.Run(this)) return;
 		var game = new Game("{}", "{}");
 		game.Do("type NameInput Alice", "press Name.Click", "frames 3");
-		Assert.True(BirdMove.naming);
-		Assert.Equal("", BirdMove.name);
-		Assert.Null(Users());
+		Assert.Contains("hiname: Hi, Alice!", game.Do("show"));
+		Assert.False(BirdMove.naming);
+		var users = Users().Cast<Dictionary<string, object>>().ToList();
+		Assert.Equal(("Alice", 0L, 0L), ((string)users[0]["playername"], (long)users[0]["userid"], (long)users[1]["userid"]));
 	}
 
 	[Fact]

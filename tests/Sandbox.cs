@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +25,9 @@ static class Sandbox
 	public static bool Run(object test, [CallerMemberName] string method = null)
 	{
 		if (AssemblyLoadContext.GetLoadContext(typeof(Sandbox).Assembly) != AssemblyLoadContext.Default) return false;
+		// The test's thread plays Unity's main thread, which is not one of the pool's: the database's
+		// continuations need free pool threads, as in the game.
+		ThreadPool.SetMinThreads(Environment.ProcessorCount + 2, Environment.ProcessorCount + 2);
 		Type type = new Fresh().LoadFromAssemblyName(typeof(Sandbox).Assembly.GetName()).GetType(test.GetType().FullName);
 		try
 		{
