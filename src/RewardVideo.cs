@@ -19,7 +19,12 @@ public class RewardVideo : MonoBehaviour {
        
 
         // A single instance is kept across scene loads. Its handlers are attached to the shared
-        // rewarded-video ad.
+        // rewarded-video ad; one from a reloaded scene takes over from the kept one, whose handlers
+        // are released when it is destroyed.
+        if (Instance != null)
+        {
+            Destroy(Instance.gameObject);
+        }
         Instance = this;
         DontDestroyOnLoad(this.gameObject);
         rewardBasedVideo = RewardBasedVideoAd.Instance;
@@ -40,6 +45,17 @@ public class RewardVideo : MonoBehaviour {
         rewardBasedVideo.OnAdLeavingApplication += HandleOnAdLeavingApplication;
 
         LoadRewardVideo();
+    }
+
+    private void OnDestroy()
+    {
+        rewardBasedVideo.OnAdLoaded -= HandleOnAdLoaded;
+        rewardBasedVideo.OnAdFailedToLoad -= HandleOnAdFailedToLoad;
+        rewardBasedVideo.OnAdOpening -= HandleOnAdOpening;
+        rewardBasedVideo.OnAdStarted -= HandleOnAdStarted;
+        rewardBasedVideo.OnAdRewarded -= HandleOnAdRewarded;
+        rewardBasedVideo.OnAdClosed -= HandleOnAdClosed;
+        rewardBasedVideo.OnAdLeavingApplication -= HandleOnAdLeavingApplication;
     }
     
     private void FixedUpdate()
@@ -116,14 +132,15 @@ public class RewardVideo : MonoBehaviour {
 
     public void HandleOnAdClosed(object sender, EventArgs args)
     {
-        // Revives only if the reward event fired before the ad closed.
+        // Revives only if the reward event fired before this ad closed; the reward is used up.
         if (rewarded)
         {
+            rewarded = false;
             ClosePanel();
             Time.timeScale = 0.5f;
             BirdMove.Resurrect();
-            adplaying = false;
         }
+        adplaying = false;
         
         
     }

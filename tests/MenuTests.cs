@@ -264,6 +264,15 @@ public class MenuTests
 		Assert.Equal(0.5f, Time.timeScale, 2);
 		game.Do("frames 80");
 		Assert.Equal(1f, Time.timeScale, 1);
+		// After a reload: an ad closed early, with no reward, revives nobody; a watched one still does.
+		game.Do("press DeathCode.ExitHome", "frames 2", "press BirdMove.clickstart", "frames 2", "tap left", "frames 80", "press DeathPanel.SetActive true");
+		RewardVideo.Instance.HandleOnAdOpening(null, EventArgs.Empty);
+		RewardVideo.Instance.HandleOnAdClosed(null, EventArgs.Empty);
+		game.Do("frames 1");
+		Assert.True(BirdMove.dead);
+		game.Do("press RewardVideo.ShowRewardVideo", "frames 1");
+		Assert.False(BirdMove.dead);
+		Assert.False(Host.Find("DeathPanel").activeSelf);
 	}
 
 	[Fact]
