@@ -223,7 +223,7 @@ public class BirdMove : MonoBehaviour {
 				// Right half flaps and left half fires; ChangeCont swaps the halves.
 				if(touch.position.x >= Screen.width/2 && !start){
 					if(!ChangeCont){
-						didFlap = true;
+						didFlap = !dead;
 					}else{
 						if(!dead){
 							if(forwardSpeed == 0){
