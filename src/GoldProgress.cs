@@ -56,7 +56,7 @@ public class GoldProgress : MonoBehaviour {
         }
         // Fraction of the streak needed for the next multiplier, which Coins reaches at multiplier
         // + 10. For example, a streak of 5 at x1 shows 5/10.
-        GoldDisplay = ((float)CoinsController.streak) / ((float)CoinsController.multiplier + 9f);
+        GoldDisplay = CoinsController.streak / (CoinsController.multiplier + 9f);
         boxpos.x = 80f + shift;
         if (BirdMove.start)
         {

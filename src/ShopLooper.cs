@@ -15,7 +15,7 @@ public class ShopLooper : MonoBehaviour {
 		if (BirdMove.charshop && collider.tag != "Player" && collider.tag != "Model")
 		{
 			Vector3 newPosition = collider.transform.position;
-			newPosition.x += (float)7.8;
+			newPosition.x += 7.8f;
 			collider.transform.position = newPosition;
 		}
 		}

@@ -108,7 +108,7 @@ public class Upgrades : MonoBehaviour {
 			CoinsController.money = CoinsController.money - GhostCost;
 			CoinsController.UpdateMoney ();
 			// The first buy costs 40 and lifts 3.0 s to 3.2 s; the next costs 75.
-			GhostUpgradeTime = GhostUpgradeTime + (float)0.2;
+			GhostUpgradeTime = GhostUpgradeTime + 0.2f;
 			GhostCost = GhostCost + 35;
 			gameobj = GameObject.Find ("GhostModeUpgrade");
 			print ("Ghost Object name: " + gameobj.name);
@@ -134,7 +134,7 @@ public class Upgrades : MonoBehaviour {
 			if (SlowUpgradeTime < 12.0f){
 			CoinsController.money = CoinsController.money - SlowCost;
 			CoinsController.UpdateMoney ();
-			SlowUpgradeTime = SlowUpgradeTime + (float)0.3;
+			SlowUpgradeTime = SlowUpgradeTime + 0.3f;
 			SlowCost = SlowCost + 45;
 			gameobj = GameObject.Find ("SlowMoUpgrade");
 			print ("Slow Object name: " + gameobj.name);
