@@ -27,8 +27,7 @@ public class CharShop : MonoBehaviour {
         {
             // Ownership is stored as an int, 1 for owned and anything else for not owned, because
             // PlayerPrefs has no bool type.
-            int temp = PlayerPrefs.GetInt("owned" + i,0);
-            if (temp == 1)
+            if (PlayerPrefs.GetInt("owned" + i,0) == 1)
             {
                 owned[i] = true;
             }

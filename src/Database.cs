@@ -115,8 +115,7 @@ public class Database : MonoBehaviour {
                     gameid++;
                     // Removal is safe only because the loop breaks right after it; continuing to
                     // enumerate a changed list would throw.
-                    var temp2 = temp as Dictionary<string, object>;
-                    results.Remove(temp2);
+                    results.Remove(temp);
                     break;
                 }
             }

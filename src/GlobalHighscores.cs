@@ -51,10 +51,9 @@ public class GlobalHighscores : MonoBehaviour {
                 List<Dictionary<string, object>> temp = Database.leaderboard;
                 for (int i = 0; i < highscores.Length; i++){
                     int index=i+top;
-                    int temp2 = index + 1;
                     // Rows past the loaded entries, as with fewer than 50 scores stored, and the
                     // gameid counter entry that then comes last, are left blank.
-                    string text = index < temp.Count && temp[index].ContainsKey("playername") ? "" + temp2 + ".    " + temp[index]["playername"] + "       " + temp[index]["score"] : "";
+                    string text = index < temp.Count && temp[index].ContainsKey("playername") ? "" + (index + 1) + ".    " + temp[index]["playername"] + "       " + temp[index]["score"] : "";
                     highscores[i].GetComponentInChildren<Text>().text = text;
                 }
             }

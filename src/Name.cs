@@ -106,10 +106,9 @@ public class Name : MonoBehaviour {
                     maxUserid = (long)(((Dictionary<string, object>)child)["userid"]);
                     maxUserid++;
                     print("userid is: " + maxUserid);
-                    Dictionary<string, object> y = (Dictionary<string, object>)child;
                     // Removing from the list being enumerated is only allowed because the loop
                     // breaks right after.
-                    leaders.Remove(y);
+                    leaders.Remove(child);
                     break;
                 } 
             }

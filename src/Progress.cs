@@ -22,7 +22,6 @@ public class Progress : MonoBehaviour {
 		// Substitute matrix - only this line is needed to make automatic-resizing GUI
 		GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, scale);
 
-		GUIStyle myButtonStyle = new GUIStyle();
 		GUI.color = Color.green;
 		GUI.BeginGroup(new Rect(boxpos.x, boxpos.y, boxsize.x, boxsize.y)); //Calls group to put everything inside
 		GUI.color = Color.green;

@@ -498,7 +498,6 @@ namespace UnityEngine
 
 	public class Texture : Object { }
 	public class Texture2D : Texture { }
-	public class GUIStyle { }
 
 	/// <summary>No renderer: keeps the boxes of the last OnGUI pass, scaled by the matrix and clipped by their groups.</summary>
 	public static class GUI
