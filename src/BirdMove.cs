@@ -358,7 +358,7 @@ public class BirdMove : MonoBehaviour {
 				warning2.SetActive(true);
 				fireball.SetActive(true);
 				warningtimer = 3;
-				AmmoScript.currenergy = 100;
+				AmmoScript.currenergy = AmmoScript.maxenergy;
 				
 				if(ChangeCont){
 					// Swapping the warnings keeps them over the matching screen halves when
@@ -659,7 +659,7 @@ public class BirdMove : MonoBehaviour {
 		// Revive gives three seconds of ghost mode and full energy, and moves the bird to height
 		// 1.1.
 		GhostTime = 3;
-		AmmoScript.currenergy = 100;
+		AmmoScript.currenergy = AmmoScript.maxenergy;
 		Ghost = true;
 		Vector3 pos = PlayerObject.transform.position;
 		pos.y = 1.1f;

@@ -33,12 +33,12 @@ public class EnemyCollide : MonoBehaviour {
     {
         if (collision.collider.tag == "Bullet" || collision.collider.tag == "Player" || collision.collider.tag == "Ground" || collision.collider.tag == "Enemy")
         {
-            GetComponent<Rigidbody2D>().AddForce(new Vector2(0, -1) * 9.81f * 0.4f * GetComponent<Rigidbody2D>().mass * 10);
+            GetComponent<Rigidbody2D>().AddForce(Vector2.down * 9.81f * 0.4f * GetComponent<Rigidbody2D>().mass * 10);
             if (collision.collider.tag != "Ground")
             {
                 if (!GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("FlappyBirdDeath"))
                 {
-                    GetComponent<Rigidbody2D>().AddForce(new Vector2(1, 0) * 9.81f * 0.4f * GetComponent<Rigidbody2D>().mass * 10);
+                    GetComponent<Rigidbody2D>().AddForce(Vector2.right * 9.81f * 0.4f * GetComponent<Rigidbody2D>().mass * 10);
                 }
             }
             health -= 1;

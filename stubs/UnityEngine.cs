@@ -25,6 +25,7 @@ namespace UnityEngine
 		public static Vector2 right => new Vector2(1, 0);
 		public static Vector2 left => new Vector2(-1, 0);
 		public static Vector2 up => new Vector2(0, 1);
+		public static Vector2 down => new Vector2(0, -1);
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
