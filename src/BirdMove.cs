@@ -48,7 +48,7 @@ public class BirdMove : MonoBehaviour {
 
 	Collider2D pipe;
 
-	Vector3 zero;
+	Vector3 menuscorepos;
 	public GameObject BulletPrefab;
 	public GameObject BulletBar;
 	public GameObject fireball;
@@ -155,9 +155,9 @@ public class BirdMove : MonoBehaviour {
 		// Stored but GodMode shrinks toward 0.5 and grows back toward 1 instead.
 		godsize = transform.localScale * 1.5f;
 		// Centred title position for the score text while on the menu.
-		zero.x = 1.8f;
-		zero.y = 1.15f;
-		zero.z = -2f;
+		menuscorepos.x = 1.8f;
+		menuscorepos.y = 1.15f;
+		menuscorepos.z = -2f;
 		scoreobj = GameObject.FindGameObjectWithTag("Score");
 		scorepos = scoreobj.transform.position;
 		
@@ -327,16 +327,16 @@ public class BirdMove : MonoBehaviour {
 
 	void FixedUpdate() {
 		if(start){
-			scoreobj.transform.position = zero;
+			scoreobj.transform.position = menuscorepos;
 			scoreobj.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-			var objects = GameObject.FindGameObjectsWithTag("Ground");
-			foreach(var o in objects) {
+			var groundtiles = GameObject.FindGameObjectsWithTag("Ground");
+			foreach(var o in groundtiles) {
 				Vector3 temp = o.GetComponent<Transform>().position;
 				temp.x -= Time.deltaTime;
 				o.GetComponent<Transform>().position = temp;
 			}
-			var objects2 = GameObject.FindGameObjectsWithTag("Sky");
-			foreach(var o in objects2) {
+			var skytiles = GameObject.FindGameObjectsWithTag("Sky");
+			foreach(var o in skytiles) {
 				Vector3 temp = o.GetComponent<Transform>().position;
 				temp.x -= 0.1f * Time.deltaTime;
 				o.GetComponent<Transform>().position = temp;
@@ -370,9 +370,9 @@ public class BirdMove : MonoBehaviour {
 				
 				start = false;
 				multiplierObj.SetActive(true);
-				GameObject[] a = GameObject.FindGameObjectsWithTag("Menu");
-				foreach(GameObject c in a){
-					c.SetActive(false);
+				GameObject[] menus = GameObject.FindGameObjectsWithTag("Menu");
+				foreach(GameObject menu in menus){
+					menu.SetActive(false);
 				}
 				SetScore(0);
 				foreach(GameObject o in GameObject.FindGameObjectsWithTag("Display")){
@@ -520,16 +520,16 @@ public class BirdMove : MonoBehaviour {
 			charsprite.color = Color.gray;
 		}
 
-		List<GameObject> temporary = new List<GameObject>();
+		List<GameObject> obstacles = new List<GameObject>();
 		foreach(GameObject o in GameObject.FindGameObjectsWithTag("Pipe")){
-			temporary.Add(o);
+			obstacles.Add(o);
 		}
 		foreach(GameObject o in GameObject.FindGameObjectsWithTag("Enemy")){
-			temporary.Add(o);
+			obstacles.Add(o);
 		}
 
 		if(GhostTime>0f){
-			foreach(GameObject o in temporary){
+			foreach(GameObject o in obstacles){
 				if(o.tag == "Enemy"){
 					// Moving pipes and enemies to other layers lets the bird pass through; the
 					// layers are restored when time runs out.
@@ -550,16 +550,16 @@ public class BirdMove : MonoBehaviour {
 				ghostdiff = 0.05f;
 			}
 			ghostopacity += ghostdiff;
-			Color asdf = charsprite.color;
-			asdf.a = ghostopacity;
-			charsprite.color = asdf;
+			Color color = charsprite.color;
+			color.a = ghostopacity;
+			charsprite.color = color;
 
 		}
 		GhostTime -= Time.deltaTime;
 		if(GhostTime <= 0f) {
 			Ghost = false;
 			charsprite.color = Color.white;
-			foreach(GameObject o in temporary){
+			foreach(GameObject o in obstacles){
 				if(o.tag == "Enemy"){
 					o.gameObject.layer = 8;
 				}else{
@@ -629,9 +629,9 @@ public class BirdMove : MonoBehaviour {
 		foreach(SpriteRenderer s in renderers){
 			s.enabled = false;
 		}
-		GameObject[] gmarr = GameObject.FindGameObjectsWithTag("Menu");
-		foreach(GameObject gm in gmarr){
-			gm.SetActive(false);
+		GameObject[] menus = GameObject.FindGameObjectsWithTag("Menu");
+		foreach(GameObject menu in menus){
+			menu.SetActive(false);
 		}
 		GameObject scoreobj = GameObject.FindGameObjectWithTag("Score");
 		scoreobj.GetComponent<Text>().enabled = false;
