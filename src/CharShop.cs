@@ -48,16 +48,16 @@ public class CharShop : MonoBehaviour {
             if (!activated)
             {
                 activated = true;
-                SpriteRenderer[] spr;
-                spr = this.GetComponentsInChildren<SpriteRenderer>();
-                foreach (SpriteRenderer i in spr)
+                SpriteRenderer[] renderers;
+                renderers = this.GetComponentsInChildren<SpriteRenderer>();
+                foreach (SpriteRenderer s in renderers)
                 {
-                    i.enabled = true;
+                    s.enabled = true;
 
                 }
-                Text[] te;
-                te = this.GetComponentsInChildren<Text>();
-                foreach (Text t in te)
+                Text[] texts;
+                texts = this.GetComponentsInChildren<Text>();
+                foreach (Text t in texts)
                 {
                     t.enabled = true;
                 }
@@ -74,27 +74,27 @@ public class CharShop : MonoBehaviour {
                         }
                         else
                         {
-                            Image[] iei;
+                            Image[] images;
 
-                            iei = models[j].GetComponentsInChildren<Image>();
-                            foreach (Image i in iei)
+                            images = models[j].GetComponentsInChildren<Image>();
+                            foreach (Image image in images)
                             {
-                                if (i.name == "SetButton")
+                                if (image.name == "SetButton")
                                 {
-                                    i.enabled = true;
+                                    image.enabled = true;
                                 }
                             }
                         }
                     }
                     else
                     {
-                        Image[] iei;
-                        iei = models[j].GetComponentsInChildren<Image>();
-                        foreach (Image i in iei)
+                        Image[] images;
+                        images = models[j].GetComponentsInChildren<Image>();
+                        foreach (Image image in images)
                         {
-                            if (i.name == "BuyButton")
+                            if (image.name == "BuyButton")
                             {
-                                i.enabled = true;
+                                image.enabled = true;
                             }
                         }
                     }
@@ -119,23 +119,23 @@ public class CharShop : MonoBehaviour {
         {
             CoinsController.money -= cost[i];
             CoinsController.UpdateMoney();
-            Image[] iei;
+            Image[] images;
 
-            iei = models[BirdMove.model].GetComponentsInChildren<Image>();
-            foreach (Image j in iei)
+            images = models[BirdMove.model].GetComponentsInChildren<Image>();
+            foreach (Image image in images)
             {
-                if (j.name == "SetButton")
+                if (image.name == "SetButton")
                 {
-                    j.enabled = true;
+                    image.enabled = true;
                 }
             }
             models[BirdMove.model].GetComponentInChildren<Text>().text = "OWNED";
-            iei = models[i].GetComponentsInChildren<Image>();
-            foreach (Image j in iei)
+            images = models[i].GetComponentsInChildren<Image>();
+            foreach (Image image in images)
             {
-                if (j.name == "BuyButton")
+                if (image.name == "BuyButton")
                 {
-                    j.enabled = false;
+                    image.enabled = false;
                 }
             }
             models[i].GetComponentInChildren<Text>().text = "CURRENT";
@@ -149,24 +149,24 @@ public class CharShop : MonoBehaviour {
     /// </summary>
     public void SetCharacter(int i)
     {
-        Image[] iei;
+        Image[] images;
 
-        iei = models[BirdMove.model].GetComponentsInChildren<Image>();
-        foreach (Image j in iei)
+        images = models[BirdMove.model].GetComponentsInChildren<Image>();
+        foreach (Image image in images)
         {
-            if (j.name == "SetButton")
+            if (image.name == "SetButton")
             {
-                j.enabled = true;
+                image.enabled = true;
             }
         }
         models[BirdMove.model].GetComponentInChildren<Text>().text = "OWNED";
         BirdMove.model = i;
-        iei = models[i].GetComponentsInChildren<Image>();
-        foreach (Image j in iei)
+        images = models[i].GetComponentsInChildren<Image>();
+        foreach (Image image in images)
         {
-            if (j.name == "SetButton")
+            if (image.name == "SetButton")
             {
-                j.enabled = false;
+                image.enabled = false;
             }
         }
         models[i].GetComponentInChildren<Text>().text = "CURRENT";

@@ -24,8 +24,8 @@ public class GlobalHighscores : MonoBehaviour {
     {
         panel.SetActive(true);
         UpdateHighs();
-        GameObject[] gus = GameObject.FindGameObjectsWithTag("Menu");
-        foreach (GameObject g in gus)
+        GameObject[] buttons = GameObject.FindGameObjectsWithTag("Menu");
+        foreach (GameObject g in buttons)
         {
             g.GetComponent<Button>().enabled = false;
         }
@@ -33,8 +33,8 @@ public class GlobalHighscores : MonoBehaviour {
     public void CloseHighScore()
     {
         panel.SetActive(false);
-        GameObject[] gus = GameObject.FindGameObjectsWithTag("Menu");
-        foreach (GameObject g in gus)
+        GameObject[] buttons = GameObject.FindGameObjectsWithTag("Menu");
+        foreach (GameObject g in buttons)
         {
             g.GetComponent<Button>().enabled = true;
         }
@@ -48,12 +48,12 @@ public class GlobalHighscores : MonoBehaviour {
             Database.testbool = true;
             if (Database.leaderboard != null)
             {
-                List<Dictionary<string, object>> temp = Database.leaderboard;
+                List<Dictionary<string, object>> leaderboard = Database.leaderboard;
                 for (int i = 0; i < highscores.Length; i++){
                     int index=i+top;
                     // Rows past the loaded entries, as with fewer than 50 scores stored, and the
                     // gameid counter entry that then comes last, are left blank.
-                    string text = index < temp.Count && temp[index].ContainsKey("playername") ? "" + (index + 1) + ".    " + temp[index]["playername"] + "       " + temp[index]["score"] : "";
+                    string text = index < leaderboard.Count && leaderboard[index].ContainsKey("playername") ? "" + (index + 1) + ".    " + leaderboard[index]["playername"] + "       " + leaderboard[index]["score"] : "";
                     highscores[i].GetComponentInChildren<Text>().text = text;
                 }
             }

@@ -13,8 +13,8 @@ public class Highscores : MonoBehaviour {
     {
         panel.SetActive(true);
         UpdateHighs();
-        GameObject[] gus = GameObject.FindGameObjectsWithTag("Menu");
-        foreach (GameObject g in gus)
+        GameObject[] buttons = GameObject.FindGameObjectsWithTag("Menu");
+        foreach (GameObject g in buttons)
         {
             g.GetComponent<Button>().enabled = false;
         }
@@ -22,8 +22,8 @@ public class Highscores : MonoBehaviour {
     public void CloseHighScore()
     {
         panel.SetActive(false);
-        GameObject[] gus = GameObject.FindGameObjectsWithTag("Menu");
-        foreach (GameObject g in gus)
+        GameObject[] buttons = GameObject.FindGameObjectsWithTag("Menu");
+        foreach (GameObject g in buttons)
         {
             g.GetComponent<Button>().enabled = true;
         }
