@@ -22,7 +22,7 @@ public class Database : MonoBehaviour {
     /// <summary>
     /// Set by GlobalHighscores to ask for a leaderboard refresh on the next FixedUpdate.
     /// </summary>
-    public static bool testbool;
+    public static bool refreshleaderboard;
     public static List<Dictionary<string, object>> leaderboard;
 
     // Use this for initialization
@@ -64,13 +64,13 @@ public class Database : MonoBehaviour {
             done = true;
             AddScore();
         }
-        if (testbool)
+        if (refreshleaderboard)
         {
-            testbool = false;
+            refreshleaderboard = false;
             TestScore();
         }
 	}
-    TransactionResult test(MutableData mutableData)
+    TransactionResult CheckGamesTransaction(MutableData mutableData)
     {
         var results = mutableData.Value as List<object>;
         if (results == null)
@@ -80,8 +80,8 @@ public class Database : MonoBehaviour {
         }
         foreach(object r in results)
         {
-            var temp = r as Dictionary<string, object>;
-            if (temp == null)
+            var entry = r as Dictionary<string, object>;
+            if (entry == null)
             {
                 continue;
             }
@@ -106,23 +106,23 @@ public class Database : MonoBehaviour {
         {
             foreach (object j in results)
             {
-                var temp = j as Dictionary<string, object>;
+                var entry = j as Dictionary<string, object>;
                 // This indexer assumes every entry is a dictionary with a "type" key. It throws if
                 // an entry has no "type" key.
-                if ((string)(temp)["type"] == "gameid")
+                if ((string)entry["type"] == "gameid")
                 {
-                    gameid = (long)temp["gameid"];
+                    gameid = (long)entry["gameid"];
                     gameid++;
                     // Removal is safe only because the loop breaks right after it; continuing to
                     // enumerate a changed list would throw.
-                    results.Remove(temp);
+                    results.Remove(entry);
                     break;
                 }
             }
         }
         
         Dictionary<string, object> newPost = new Dictionary<string, object>();
-        Dictionary<string, object> newPost2 = new Dictionary<string, object>();
+        Dictionary<string, object> newGameid = new Dictionary<string, object>();
         // Reads BirdMove statics inside the transaction, which may run again on a retry, so the
         // values must not change until it completes.
         score = BirdMove.score;
@@ -136,9 +136,9 @@ public class Database : MonoBehaviour {
         newPost["type"] = "score";
         newPost["gameid"] = gameid;
         results.Add(newPost);
-        newPost2["gameid"] = gameid;
-        newPost2["type"] = "gameid";
-        results.Add(newPost2);
+        newGameid["gameid"] = gameid;
+        newGameid["type"] = "gameid";
+        results.Add(newGameid);
         mutableData.Value = results;
         
         return TransactionResult.Success(mutableData);
@@ -188,7 +188,7 @@ public class Database : MonoBehaviour {
                 leaderboard = list;
             }
         });
-        dbReference.RunTransaction(test);
+        dbReference.RunTransaction(CheckGamesTransaction);
     }
     /// <summary>
     /// Bubble sort in descending order of "score", which is parsed from a string each time. It
@@ -197,21 +197,21 @@ public class Database : MonoBehaviour {
     public void SortList(List<object> list)
     {
         int n = list.Count;
-        int temp = 0;
+        int i = 0;
         bool swapped;
         do
         {
             swapped = false;
-            temp = 1;
-            for (; temp < n; ++temp)
+            i = 1;
+            for (; i < n; ++i)
             {
-                int d1 = int.Parse(((Dictionary<string, object>)list[temp - 1])["score"].ToString());
-                int d2 = int.Parse(((Dictionary<string, object>)list[temp])["score"].ToString());
+                int d1 = int.Parse(((Dictionary<string, object>)list[i - 1])["score"].ToString());
+                int d2 = int.Parse(((Dictionary<string, object>)list[i])["score"].ToString());
                 if (d1 < d2)
                 {
-                    object swtemp = list[temp - 1];
-                    list[temp - 1] = list[temp];
-                    list[temp] = swtemp;
+                    object swtemp = list[i - 1];
+                    list[i - 1] = list[i];
+                    list[i] = swtemp;
                     swapped = true;
                 }
             }

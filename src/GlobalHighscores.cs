@@ -45,7 +45,7 @@ public class GlobalHighscores : MonoBehaviour {
         {
             // Each refresh asks for a new fetch. The text shown comes from the previous fetch, so
             // the new data appears on a later call.
-            Database.testbool = true;
+            Database.refreshleaderboard = true;
             if (Database.leaderboard != null)
             {
                 List<Dictionary<string, object>> leaderboard = Database.leaderboard;
