@@ -18,7 +18,7 @@ public class Name : MonoBehaviour {
     public GameObject ErrorText;
     public static int exists;
     public static bool transactdone;
-    public static bool yes;
+    public static bool available;
     public static string tempname;
     public static bool go = true;
 
@@ -70,7 +70,7 @@ public class Name : MonoBehaviour {
         // Skips the database round-trip entirely when the device reports no network.
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            StartCoroutine(DoSomething());
+            StartCoroutine(CheckAndAddName());
         }
         else 
         {
@@ -85,18 +85,18 @@ public class Name : MonoBehaviour {
     /// </summary>
     TransactionResult AddUserTransaction(MutableData mutableData)
     {
-        List<object> leaders = mutableData.Value as List<object>;
+        List<object> users = mutableData.Value as List<object>;
 
         long maxUserid = 0;
 
-        if (leaders == null)
+        if (users == null)
         {
-            leaders = new List<object>();
+            users = new List<object>();
 
         }
         else
         {
-            foreach (var child in leaders)
+            foreach (var child in users)
             {
                 // Skips null gaps and entries without a type, as the check does.
                 if (child is Dictionary<string, object> && ((Dictionary<string, object>)child).ContainsKey("type") && (string)(((Dictionary<string, object>)child)["type"]) == "userid")
@@ -108,7 +108,7 @@ public class Name : MonoBehaviour {
                     print("userid is: " + maxUserid);
                     // Removing from the list being enumerated is only allowed because the loop
                     // breaks right after.
-                    leaders.Remove(child);
+                    users.Remove(child);
                     break;
                 } 
             }
@@ -124,16 +124,16 @@ public class Name : MonoBehaviour {
         newUserData["userid"] = maxUserid;
         newUserData["type"] = "user";
 
-        leaders.Add(newUserData);
+        users.Add(newUserData);
 
         BirdMove.playerid = (int) maxUserid;
         newUserid["userid"] = maxUserid;
         newUserid["type"] = "userid";
 
         // The counter is re-added after the new user, so it ends up as the last element.
-        leaders.Add(newUserid);
+        users.Add(newUserid);
 
-        mutableData.Value = leaders;
+        mutableData.Value = users;
         return TransactionResult.Success(mutableData);
 
     }
@@ -144,15 +144,15 @@ public class Name : MonoBehaviour {
     /// </summary>
     TransactionResult CheckUserTransaction(MutableData mutableData)
     {
-        List<object> leaders = mutableData.Value as List<object>;
+        List<object> users = mutableData.Value as List<object>;
 
         go = true;
 
         // A null value means the node is empty, or this pass has nothing cached and the check runs
         // again on the stored list: no name is taken in it.
-        if (leaders == null)
+        if (users == null)
         {
-            leaders = new List<object>();
+            users = new List<object>();
 
             print("walang laman gago o walang net");
         }
@@ -160,7 +160,7 @@ public class Name : MonoBehaviour {
         transactdone = false;
         exists = 0;
 
-        foreach (var child in leaders)
+        foreach (var child in users)
         {
             // Skips non-dictionary elements, such as null gaps in an array-like list.
             if (!(child is Dictionary<string, object>))
@@ -170,12 +170,12 @@ public class Name : MonoBehaviour {
             if ((((Dictionary<string, object>)child).ContainsKey("playername")) && (tempname == (((Dictionary<string, object>)child)["playername"]).ToString()))
             {
                 exists = 1;
-                yes = false;
+                available = false;
                 print("Merong existing pre");
                 break;
             }
 
-            yes = true;
+            available = true;
             exists = 0;
             print("wala tol");
 
@@ -186,7 +186,7 @@ public class Name : MonoBehaviour {
         print("name entered: " + tempname);
         print("Exists VALUE: " + exists);
 
-        mutableData.Value = leaders;
+        mutableData.Value = users;
         return TransactionResult.Success(mutableData);
     }
 
@@ -257,7 +257,7 @@ public class Name : MonoBehaviour {
 
     }
 
-    IEnumerator DoSomething()
+    IEnumerator CheckAndAddName()
 	{
         string nametext = textobj.GetComponent<Text>().text;
 
